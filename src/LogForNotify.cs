@@ -117,9 +117,10 @@ namespace Hardcodet.Wpf.TaskbarNotification
         {
             if (Directory.Exists(strAppDataLogDir))
             {
-                // This removes the Log folder itself, and the static constructor never runs again
-                // to recreate it, so later writes fail silently.
+                // The Log folder goes with its files and is made again at once, since only the
+                // static constructor would make it and that never runs again.
                 Directory.Delete(strAppDataLogDir, true);
+                Directory.CreateDirectory(strAppDataLogDir);
             }
         }
 

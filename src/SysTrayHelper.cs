@@ -157,20 +157,18 @@ namespace Hardcodet.Wpf.TaskbarNotification
                 //Add data to the temporary tooltip block
                 newBlockList[MaxAppPath] = (byte)2; //Icon is visible
                 int entrySize = GetEntrySize(configuration.Version);
-                // Writes only the low byte of the trailing position field, taken as the largest
-                // position seen so far plus one. The other three bytes keep the reference block's
-                // values, so a MaxPosition of 255 or more wraps around.
-                newBlockList[entrySize - 4] = (byte)(configuration.MaxPosition + 1); //Icon has theoretical MaxPosition+1 position
+                // The trailing 32-bit position field is the largest position seen so far plus one.
+                newBlockList.RemoveRange(entrySize - 4, 4);
+                newBlockList.InsertRange(entrySize - 4, BitConverter.GetBytes(configuration.MaxPosition + 1)); //Icon has theoretical MaxPosition+1 position
                 // Cuts the reference block down to exactly one entry for the stream's version, so
                 // that header offset 0 plus count times entry size still fits the total length.
                 newBlockList.RemoveRange(entrySize, (newBlockList.Count - entrySize)); //Remove all unnecessary data behind the block
 
                 // Add block to data stream
                 List<byte> allIconStreams = iconStream.ToList();
-                // Only the low byte of the entry count at offset 0xc is raised. A count of 255
-                // wraps to 0 here, and GetTrayNotifyStream then rejects the stream on the next
-                // run.
-                allIconStreams[12] = (byte)(allIconStreams[12] + 1); //Increase the number of blocks
+                // The entry count at offset 0xc is a 32-bit field.
+                allIconStreams.RemoveRange(12, 4);
+                allIconStreams.InsertRange(12, BitConverter.GetBytes(BitConverter.ToInt32(iconStream, 12) + 1)); //Increase the number of blocks
                 allIconStreams.AddRange(newBlockList);
 
                 WriteTrayNotifyToRegistry(allIconStreams.ToArray());
