@@ -271,9 +271,12 @@ namespace Hardcodet.Wpf.TaskbarNotification
                 return;
             }
 
-            reg.SetValue(
-                RegIconStreams,
-                iconStream);
+            using (reg)
+            {
+                reg.SetValue(
+                    RegIconStreams,
+                    iconStream);
+            }
         }
 
         /// <summary>
@@ -305,7 +308,11 @@ namespace Hardcodet.Wpf.TaskbarNotification
                 return null;
             }
 
-            var iconStream = (byte[])reg.GetValue(RegIconStreams);
+            byte[] iconStream;
+            using (reg)
+            {
+                iconStream = (byte[])reg.GetValue(RegIconStreams);
+            }
 
             // 0x14 is the header length: header size, version, a fixed marker, entry count, and
             // four more bytes. Shorter data cannot hold the count that is read at 0xc.
@@ -449,8 +456,11 @@ namespace Hardcodet.Wpf.TaskbarNotification
 
             // A missing value counts as enabled. A value that is not a DWORD makes this cast
             // throw.
-            int value = (int)reg.GetValue("IsSetSysTrayIconEnabled", 1);
-            return value != 0;
+            using (reg)
+            {
+                int value = (int)reg.GetValue("IsSetSysTrayIconEnabled", 1);
+                return value != 0;
+            }
         }
 
         /// <summary>

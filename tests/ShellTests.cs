@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Xml.Linq;
 using Hardcodet.Wpf.TaskbarNotification.Interop;
 using Microsoft.Win32;
 using Xunit;
@@ -91,7 +93,9 @@ namespace Hardcodet.Wpf.TaskbarNotification.Tests
 
         /// <summary>
         /// Stores the stream as the shell's IconStreams, runs AddTrayNotifyBlock and returns the
-        /// stream it leaves; the key is removed afterwards.
+        /// stream it leaves as the shell started again, another process, reads it: from Mono's
+        /// registry files, which a key's value reaches when the key is closed. The key is removed
+        /// afterwards.
         /// </summary>
         private static byte[] AddTrayNotifyBlock(byte[] stream)
         {
@@ -102,10 +106,9 @@ namespace Hardcodet.Wpf.TaskbarNotification.Tests
                     key.SetValue("IconStreams", stream);
                 }
                 SysTrayHelper.AddTrayNotifyBlock();
-                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(TrayNotifyKey))
-                {
-                    return (byte[])key.GetValue("IconStreams");
-                }
+                string values = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".mono", "registry", "CurrentUser",
+                    TrayNotifyKey.ToLowerInvariant().Replace('\\', Path.DirectorySeparatorChar), "values.xml");
+                return Convert.FromBase64String(XElement.Load(values).Elements("value").Single(value => (string)value.Attribute("name") == "IconStreams").Value);
             }
             finally
             {
