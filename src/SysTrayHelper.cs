@@ -155,11 +155,11 @@ namespace Hardcodet.Wpf.TaskbarNotification
                 newBlockList.InsertRange(0x214, tooltip);
 
                 //Add data to the temporary tooltip block
-                newBlockList[MaxAppPath] = (byte)2; //Icon is visible
+                newBlockList[MaxAppPath] = 2; //Icon is visible
                 int entrySize = GetEntrySize(configuration.Version);
                 // The trailing 32-bit position field is the largest position seen so far plus one.
-                newBlockList.RemoveRange(entrySize - 4, 4);
-                newBlockList.InsertRange(entrySize - 4, BitConverter.GetBytes(configuration.MaxPosition + 1)); //Icon has theoretical MaxPosition+1 position
+                newBlockList.RemoveRange(entrySize - MaxId, MaxId);
+                newBlockList.InsertRange(entrySize - MaxId, BitConverter.GetBytes(configuration.MaxPosition + 1)); //Icon has theoretical MaxPosition+1 position
                 // Cuts the reference block down to exactly one entry for the stream's version, so
                 // that header offset 0 plus count times entry size still fits the total length.
                 newBlockList.RemoveRange(entrySize, (newBlockList.Count - entrySize)); //Remove all unnecessary data behind the block
@@ -211,11 +211,10 @@ namespace Hardcodet.Wpf.TaskbarNotification
                 if (IsVersionAtLeastWindowsVista())
                 {
                     IntPtr hwnd = NativeMethods.FindWindow("Shell_TrayWnd", null);
-                    // This is a private shell message posted to the taskbar window. It is not
-                    // WM_CLOSE, despite the local name. It asks the shell to exit so that it saves
-                    // its tray settings first.
-                    const uint wmClose = 0x5B4;
-                    NativeMethods.PostMessage(hwnd, wmClose, (IntPtr)0, (IntPtr)0);
+                    // This is a private shell message posted to the taskbar window. It asks the
+                    // shell to exit so that it saves its tray settings first.
+                    const uint shellExitMessage = 0x5B4;
+                    NativeMethods.PostMessage(hwnd, shellExitMessage, (IntPtr)0, (IntPtr)0);
                 }
                 else
                 {
