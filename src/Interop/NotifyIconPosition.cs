@@ -22,7 +22,7 @@ namespace Hardcodet.Wpf.TaskbarNotification.Interop
 
             // The HRESULT is not checked, so on failure the caller gets an all-zero rectangle
             // rather than an error.
-            var result = Shell_NotifyIconGetRect(ref notifyIconIdentifier, out rect);
+            Shell_NotifyIconGetRect(ref notifyIconIdentifier, out rect);
 
             return rect;
         }
