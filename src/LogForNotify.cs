@@ -16,9 +16,8 @@ namespace Hardcodet.Wpf.TaskbarNotification
         {
             // The date is fixed once per process, so a process running past midnight keeps writing
             // to the file of the day it started.
-            string strDate = DateTime.Now.Year.ToString("0000") + "年" + DateTime.Now.Month.ToString("00") + "月" + DateTime.Now.Day.ToString("00") + "日";
+            strDate = DateTime.Now.Year.ToString("0000") + "年" + DateTime.Now.Month.ToString("00") + "月" + DateTime.Now.Day.ToString("00") + "日";
 
-            LogForNotify.strDate = strDate;
             // Any failure here is swallowed and leaves strAppDataLogDir null; later writes then
             // fail inside WriteLog's own catch.
             try
@@ -102,7 +101,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
             {
             }
         }
-        private static string GetCurrentLogText(string strLogFileName, int iCount)
+        private static string GetCurrentLogPath(string strLogFileName, int iCount)
         {
             string strLogPath = strAppDataLogDir + "\\" + strLogFileName + "\\" + DateTime.Now.Year.ToString("0000") +
                 "年" + DateTime.Now.Month.ToString("00") +
